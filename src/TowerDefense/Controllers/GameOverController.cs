@@ -152,7 +152,7 @@ namespace TowerDefense.Controllers
             go.transform.localEulerAngles = Vector3.zero;
 
             GameOverItem itemController = go.GetComponent<GameOverItem>();
-            string[] difficultyNames = { "EASY", "MEDIuM", "HARD", "VERY HARD" };
+            string[] difficultyNames = { "EASY", "MEDIUM", "HARD", "VERY HARD" };
             itemController.GetMap().text = seed.ToString("0") + " : " + difficultyNames[dif];
             itemController.GetTime().text = GameController.ParseTime(time);
 

@@ -113,8 +113,9 @@ namespace TowerDefense.Menus
                 // the current arrow angle, and at least 0.1 s after the last change.
                 if (_move.magnitude / Time.deltaTime > 20 && Math.Abs(rem - _angle) > step / 2 && _lastChange > 0.1f)
                 {
-                    // The +2 offset maps the rounded slot to the index used by UpdateTower.
-                    var index = Mathf.RoundToInt(Mathf.Round(angle * step) / step) + 2;
+                    // The +2 offset maps the rounded slot to the index used by UpdateTower; a push
+                    // straight up can round to either end of the circle, so the index wraps round.
+                    var index = (Mathf.RoundToInt(Mathf.Round(angle * step) / step) + 2 + _towers.Length) % _towers.Length;
                     UpdateTower(index);
                     _angle = rem;
                     _lastChange = 0;

@@ -20,6 +20,7 @@ namespace TowerDefense.Towers
             base.Start();
             _ground = false;
             _damage = Constants.Damages.AntiAir;
+            range = Constants.Ranges.AntiAir;
         }
         //-------------------------
         private void Update()

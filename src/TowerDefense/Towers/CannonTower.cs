@@ -12,6 +12,7 @@ namespace TowerDefense.Towers
         {
             base.Start();
             _damage = Constants.Damages.Cannon;
+            range = Constants.Ranges.Cannon;
         }
         //----------------------
         private void Update()

@@ -14,6 +14,7 @@ namespace TowerDefense.Towers
         protected override void Start()
         {
             base.Start();
+            range = Constants.Ranges.Freeze;
             bulletFrequency = 0;
             _audioSource = GetComponent<AudioSource>();
             // Fully 3D sound that starts silent and fades in and out with targeting.

@@ -15,6 +15,7 @@ namespace TowerDefense.Towers
             base.Start();
             _weaknessImmunity = 1;
             _damage = Constants.Damages.Laser;
+            range = Constants.Ranges.Laser;
             // The beam is hidden by zero scale rather than deactivation, so Update can shrink it
             // and Shoot can restore it.
             _laser.transform.localScale = Vector3.zero;

@@ -21,6 +21,7 @@ namespace TowerDefense.Towers
             // Mortar bombs only hit ground targets, so this tower never picks air enemies.
             _air = false;
             _damage = Constants.Damages.Mortar;
+            range = Constants.Ranges.Mortar;
         }
 
         private void Update()

@@ -48,6 +48,7 @@ namespace TowerDefense.Towers
             // and they are added and removed together.
             _enemyZapper = new Dictionary<string, GameObject>();
             _damage = Constants.Damages.Tesla;
+            range = Constants.Ranges.Tesla;
         }
 
         private void Update()
