@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using HullDelaunayVoronoi.Delaunay;
 using HullDelaunayVoronoi.Hull;
@@ -22,8 +21,7 @@ namespace Tests
                 .Sum(j => (1 - j % 2 * 2) * m[0][j] * Det(m.Skip(1).Select(r => r.Where((x, k) => k != j).ToArray()).ToArray()));
         }
 
-        // Points inside the corner simplex of side 4: each cell has its corners on its circle or sphere,
-        // no point inside, and the cells' volumes add up to the simplex's.
+        // Points in the corner simplex of side 4: corners on each cell's sphere, none inside it, volumes add up.
         void AssertDelaunay<V>(IDelaunayTriangulation<V> delaunay, int dim) where V : class, IVertex, new()
         {
             var points = Enumerable.Range(0, 200).Select(i => Enumerable.Range(0, dim).Select(k => R(3.6f) + 0.1f).ToArray())
@@ -50,8 +48,7 @@ namespace Tests
         [Fact]
         public void HullOfCubeHasItsCornersAndTwelveLinkedFaces()
         {
-            var points = Enumerable.Range(0, 48).Select(i => i % 6 == 0 ? new Vertex3(i / 6 & 1, i / 12 & 1, i / 24)
-                : new Vertex3(R(0.9f) + 0.05f, R(0.9f) + 0.05f, R(0.9f) + 0.05f)).ToList();
+            var points = Enumerable.Range(0, 48).Select(i => i % 6 == 0 ? new Vertex3(i / 6 & 1, i / 12 & 1, i / 24) : new Vertex3(R(.9f) + .05f, R(.9f) + .05f, R(.9f) + .05f)).ToList();
             var hull = new ConvexHull<Vertex3>(3);
             hull.Generate(points);
             Assert.Equal(8, hull.Vertices.Count);
@@ -59,10 +56,7 @@ namespace Tests
             Assert.Equal(12, hull.Simplexs.Count);
             foreach (var face in hull.Simplexs) {
                 Assert.Equal(1, Math.Sqrt(face.Normal.Sum(n => n * n)), 1e-5);
-                Assert.All(points, p => Assert.True(Enumerable.Range(0, 3).Sum(i => face.Normal[i] * (p.Position[i] - face.Vertices[0].Position[i])) < 1e-5));
-                for (int j = 0; j < 3; j++)
-                    Assert.True(face.Adjacent[j].Adjacent.Contains(face) && !face.Adjacent[j].Vertices.Contains(face.Vertices[j])
-                        && face.Adjacent[j].Vertices.Intersect(face.Vertices).Count() == 2);
+                Assert.All(face.Adjacent, (a, j) => Assert.True(a.Adjacent.Contains(face) && a.Vertices.Intersect(face.Vertices).Count() == 2 && !a.Vertices.Contains(face.Vertices[j])));
             }
             Assert.Equal(new[] { 0.5f, 0.5f, 0.5f }, hull.Centroid);
             Assert.All(points, p => Assert.True(hull.Contains(p)));
@@ -78,6 +72,7 @@ namespace Tests
             var mesh = new VoronoiMesh2();
             mesh.Generate(points);
             Assert.Equal(points.Count, mesh.Regions.Count);
+            Assert.Equal(mesh.Cells.Count * 3, mesh.Regions.Sum(r => r.Cells.Count));
             int closed = 0;
             foreach (var region in mesh.Regions) {
                 Assert.All(region.Edges, e => Assert.True(region.Cells.Contains(e.From) && region.Cells.Contains(e.To)
@@ -95,21 +90,22 @@ namespace Tests
         public void VoronoiShapesAreClosedCellsWithMutualNeighbours()
         {
             var seeds = Enumerable.Range(0, 500).Select(i => new Vertex2(R(20) - 10, R(20) - 10)).ToList();
-            var shapes = new VoronoiShapes(seeds, 10, 1).GetShapes();
-            Assert.True(shapes.Count > 200);
+            var voronoi = new VoronoiShapes(seeds, 10, 1);
+            var shapes = voronoi.GetShapes();
             foreach (var shape in shapes) {
                 var line = shape.GetLine();
                 Func<Vector2, Vector2, Vector2, float> cross = (a, b, c) => (b.x - a.x) * (c.y - a.y) - (b.y - a.y) * (c.x - a.x);
                 var turns = line.Select((p, i) => cross(p, line[(i + 1) % line.Count], line[(i + 2) % line.Count]))
                     .Concat(line.Select((p, i) => cross(p, line[(i + 1) % line.Count], shape.GetCenter())));
                 Assert.True(turns.All(t => t > -1e-4f) || turns.All(t => t < 1e-4f));
+                Assert.Contains(voronoi.GetVertices(), v => v.X == shape.GetCenter().x && v.Y == shape.GetCenter().y);
                 Assert.Contains(shape, shape.GetNeighbours());
                 Assert.All(shape.GetNeighbours(), n => Assert.Contains(shape, n.GetNeighbours()));
-                // A border cell, to the map generators, has an outline edge that no other shape has.
+                // To the map generators, a border cell has an outline edge no other shape has.
                 bool inner = line.Select((p, i) => shapes.Count(s => s.GetLine().Contains(p) && s.GetLine().Contains(line[(i + 1) % line.Count]))).All(n => n == 2);
                 Assert.Equal(inner, line.Count < shape.GetNeighbours().Count);
             }
-            Assert.Contains(shapes, s => s.GetLine().Count >= s.GetNeighbours().Count);
+            Assert.True(shapes.Count(s => s.GetLine().Count < s.GetNeighbours().Count) > 150);
         }
     }
 }

@@ -50,9 +50,10 @@ namespace Voronoi {
         /// </summary>
         public void FindNeighbours (List<VoronoiShape> shapes) {
             _neighbours = new List<VoronoiShape>();
+            HashSet<Vector2> points = new HashSet<Vector2>(_line);
             foreach (VoronoiShape shape in shapes) {
                 foreach (Vector2 v in shape._line) {
-                    if (_line.Contains(v)) {
+                    if (points.Contains(v)) {
                         _neighbours.Add(shape);
                         break;
                     }

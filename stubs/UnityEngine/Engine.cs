@@ -49,10 +49,12 @@ namespace UnityEngine
         public static void Axis(string axis, float value) => Input.Axes[axis] = value;
 
         /// <summary>
-        /// Destroys every object, those kept across loads too, and forgets the frame's input.
+        /// Destroys every object, those kept across loads too, and forgets the frame's input and a
+        /// request to quit.
         /// </summary>
         public static void Clear()
         {
+            QuitRequested = false;
             foreach (GameObject go in Objects.Where(go => go.transform.parent == null).ToList()) DestroyNow(go);
             Destroys.Clear();
             Touching.Clear();
