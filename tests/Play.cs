@@ -80,12 +80,15 @@ namespace Tests
         }
 
         /// <summary>
-        /// Points the tower menu's arrow at tower index i (TowerMenu.UpdateTower's order).
+        /// Pushes the mouse so that the menu's gathered motion points at tower index i
+        /// (TowerMenu.UpdateTower's order).
         /// </summary>
         public static string Pick(int index)
         {
             double angle = (index - 2 - 0.456) / 0.955;
-            return Do("frames 4", FormattableString.Invariant($"mouse {-5 * Math.Sin(angle)} {-5 * Math.Cos(angle)}"));
+            Do("frames 4");
+            Vector3 left = Get<Vector3>(Find<TowerDefense.Menus.TowerMenu>(), "_move");
+            return Do(FormattableString.Invariant($"mouse {-5 * Math.Sin(angle) - left.x} {-5 * Math.Cos(angle) - left.y}"));
         }
 
         /// <summary>
