@@ -48,7 +48,7 @@ namespace Host
         }
 
         /// <summary>
-        /// Carries out one typed command; input is given to the next frame, which this runs.
+        /// Carries out one typed command and runs the next frame, which takes its input.
         /// </summary>
         public static void Do(string line)
         {
@@ -72,10 +72,10 @@ namespace Host
                     break;
                 case "type":
                     Object.FindObjectOfType<InputField>().text = arg;
-                    return;
+                    break;
                 case "press":
                     Press(arg);
-                    return;
+                    break;
             }
             Engine.Frame(FrameTime);
         }
