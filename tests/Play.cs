@@ -24,12 +24,19 @@ namespace Tests
         public static void Boot(int quality = 5, params string[] prefs)
         {
             File.WriteAllLines(Prefs, prefs);
+            _exceptions = Engine.Exceptions;
             Host.Program.Boot(quality, Prefs);
         }
 
+        private static int _exceptions;
+
+        /// <summary>
+        /// Runs the commands and gives the screen; a script that threw fails the test.
+        /// </summary>
         public static string Do(params string[] commands)
         {
             foreach (string command in commands) Host.Program.Do(command);
+            Assert.Equal(_exceptions, Engine.Exceptions);
             return Host.Program.Screen();
         }
 
