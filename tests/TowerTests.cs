@@ -53,7 +53,7 @@ namespace Tests
             Transform slot = NearestFreeSlot();
             Aim(slot);
             Do("button Fire1");
-            Pick(1);
+            Assert.Contains("TowerName: MORTAR TOWER", Do("frames 4", "mouse 0 5"));
             Do("button Fire1", "frames 1");
             Assert.Equal(100, Credits);
             Assert.NotNull(slot.Find("prop"));
