@@ -63,10 +63,8 @@ namespace Tests
         [Fact]
         public void LevelEndSavesStarsByBaseLifeAndLeadsBackToTheStageSelect()
         {
-            int total = Constants.Campaign.TotalEnemies;
-            try
+            WithEnemyTotal(1, () =>
             {
-                Constants.Campaign.TotalEnemies = 1;
                 StageSelect(0);
                 LevelBase plot = All<LevelBase>().First();
                 int level = Level(plot);
@@ -77,11 +75,7 @@ namespace Tests
                 string screen = Do("press CampaignOverController.BackToStageSelect", "frames 2");
                 Assert.Contains("scene: StageSelect", screen);
                 Assert.Equal("**.", Stars(level));
-            }
-            finally
-            {
-                Constants.Campaign.TotalEnemies = total;
-            }
+            });
         }
 
         [Theory]

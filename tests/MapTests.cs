@@ -99,10 +99,8 @@ namespace Tests
         [Fact]
         public void CampaignStopsEmittingAtItsEnemyTotal()
         {
-            int total = Constants.Campaign.TotalEnemies;
-            try
+            WithEnemyTotal(3, () =>
             {
-                Constants.Campaign.TotalEnemies = 3;
                 Boot();
                 Do("press SplashController.SetCampaign true", "press SplashController.StartGame 3", "frames 2");
                 Find<GameInfo>().SetSeed(1000000005);
@@ -111,11 +109,7 @@ namespace Tests
                 Assert.Equal(3, All<EnemyBehaviour>().Length);
                 Do("frames 600");
                 Assert.Equal(3, All<EnemyBehaviour>().Length);
-            }
-            finally
-            {
-                Constants.Campaign.TotalEnemies = total;
-            }
+            });
         }
     }
 }

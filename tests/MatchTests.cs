@@ -80,10 +80,8 @@ namespace Tests
         [Fact]
         public void CampaignLabelShowsTheShareOfEnemiesKilled()
         {
-            int total = Constants.Campaign.TotalEnemies;
-            try
+            WithEnemyTotal(8, () =>
             {
-                Constants.Campaign.TotalEnemies = 8;
                 Boot();
                 Do("press SplashController.SetCampaign true", "press SplashController.StartGame 1", "frames 2");
                 All<TowerDefense.Hud.LevelBase>().First().LoadLevel();
@@ -91,11 +89,7 @@ namespace Tests
                 Find<GameController>().EnemyDied(true);
                 Find<GameController>().EnemyDied(false);
                 Assert.EndsWith(": MEDIUM : 25%", Text("MapText"));
-            }
-            finally
-            {
-                Constants.Campaign.TotalEnemies = total;
-            }
+            });
         }
 
         [Fact]

@@ -50,6 +50,23 @@ namespace Tests
             return Find<GameController>();
         }
 
+        /// <summary>
+        /// Runs the body with Constants.Campaign.TotalEnemies set low, and puts it back.
+        /// </summary>
+        public static void WithEnemyTotal(int total, Action body)
+        {
+            int saved = TowerDefense.Constants.Campaign.TotalEnemies;
+            TowerDefense.Constants.Campaign.TotalEnemies = total;
+            try
+            {
+                body();
+            }
+            finally
+            {
+                TowerDefense.Constants.Campaign.TotalEnemies = saved;
+            }
+        }
+
         public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
         public static T[] All<T>() where T : Object => Object.FindObjectsOfType<T>();
