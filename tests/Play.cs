@@ -127,6 +127,8 @@ namespace Tests
                 return Physics.Raycast(new Ray(Camera.main.transform.position, Camera.main.transform.forward), out RaycastHit hit, 1000, 1 << 8) && hit.collider.transform == s;
             });
             Do("button Fire1");
+            // A fresh menu's arrow reaches the freeze tower only from another tower.
+            if (index == 2) Pick(3);
             if (index != 0) Pick(index);
             Do("button Fire1", "frames 1");
             return All<TowerDefense.Towers.TowerBase>().FirstOrDefault(t => t.transform.parent.parent == slot);

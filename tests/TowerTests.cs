@@ -64,15 +64,22 @@ namespace Tests
             Assert.Equal(100, Credits);
         }
 
-        [Fact]
-        public void TowerKillsEnemiesForCreditsAndLevelsUp()
+        [Theory]
+        [InlineData(0)]
+        [InlineData(1)]
+        [InlineData(2)]
+        [InlineData(3)]
+        [InlineData(4)]
+        [InlineData(5)]
+        public void EachTowerFightsByItsOwnRuleAndLevelsUp(int index)
         {
             Match(42, 0);
-            TowerBase tower = Build(3);
+            TowerBase tower = Build(index);
             int credits = Credits;
             Do("frames 2400");
-            Assert.True(Credits > credits);
             Assert.Equal(1, tower.GetLevel());
+            // The freeze tower only slows; its levels come from time spent freezing.
+            Assert.True(index == 2 ? Credits == credits : Credits > credits);
         }
 
         [Fact]

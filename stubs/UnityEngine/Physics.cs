@@ -25,7 +25,6 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center;
         public Vector3 size = Vector3.one;
 
         public override Bounds bounds
@@ -35,7 +34,7 @@ namespace UnityEngine
                 Vector3 e = size * 0.5f;
                 var corners = new Vector3[8];
                 for (int i = 0; i < 8; i++)
-                    corners[i] = center + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z);
+                    corners[i] = new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z);
                 return WorldBounds(corners);
             }
         }
@@ -43,7 +42,6 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public Vector3 center;
         public float radius = 0.5f;
 
         public override Bounds bounds
@@ -52,7 +50,7 @@ namespace UnityEngine
             {
                 Vector3 s = transform.lossyScale;
                 float r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-                Vector3 c = transform.TransformPoint(center), e = new Vector3(r, r, r);
+                Vector3 c = transform.position, e = new Vector3(r, r, r);
                 return new Bounds(c - e, c + e);
             }
         }
@@ -81,7 +79,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public struct LayerMask
@@ -109,7 +106,7 @@ namespace UnityEngine
                 if (!c.bounds.IntersectRay(ray, out float d) || d > best) continue;
                 best = d;
                 found = true;
-                hitInfo = new RaycastHit { collider = c, distance = d };
+                hitInfo = new RaycastHit { collider = c };
             }
             return found;
         }
