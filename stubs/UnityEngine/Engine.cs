@@ -14,7 +14,7 @@ namespace UnityEngine
     public static class Engine
     {
         internal static readonly List<GameObject> Objects = new List<GameObject>();
-        private static readonly List<(Object obj, float time)> Destroys = new List<(Object, float)>();
+        private static readonly List<Object> Destroys = new List<Object>();
         private static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
         private static readonly Dictionary<string, Object[]> Assets = new Dictionary<string, Object[]>();
         private static readonly HashSet<(Collider, Collider)> Touching = new HashSet<(Collider, Collider)>();
@@ -59,9 +59,7 @@ namespace UnityEngine
             Destroys.Clear();
             Touching.Clear();
             _pendingScene = null;
-            Input.Keys.Clear();
-            Input.Buttons.Clear();
-            Input.Axes.Clear();
+            Input.Clear();
         }
 
         internal static void RequestScene(string name) => _pendingScene = name;
@@ -97,16 +95,10 @@ namespace UnityEngine
             foreach (Camera camera in Object.FindObjectsOfType<Camera>())
                 foreach (MonoBehaviour b in camera.gameObject.Components.OfType<MonoBehaviour>().ToList())
                     if (b._onEnabled) b.Send("OnRenderImage", new RenderTexture(), new RenderTexture());
-            for (int i = 0; i < Destroys.Count; i++)
-                Destroys[i] = (Destroys[i].obj, Destroys[i].time - deltaTime);
-            foreach (var d in Destroys.Where(d => d.time <= 0).ToList())
-            {
-                Destroys.Remove(d);
-                DestroyNow(d.obj);
-            }
-            Input.Keys.Clear();
-            Input.Buttons.Clear();
-            Input.Axes.Clear();
+            List<Object> destroys = Destroys.ToList();
+            Destroys.Clear();
+            foreach (Object obj in destroys) DestroyNow(obj);
+            Input.Clear();
         }
 
         private static IEnumerable<MonoBehaviour> Running() =>
@@ -126,7 +118,7 @@ namespace UnityEngine
             Scenes[SceneName]();
         }
 
-        internal static void QueueDestroy(Object obj, float time) => Destroys.Add((obj, time));
+        internal static void QueueDestroy(Object obj) => Destroys.Add(obj);
 
         private static void DestroyNow(Object obj)
         {
@@ -295,6 +287,13 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => Keys.Contains(key);
         public static bool GetButtonDown(string buttonName) => Buttons.Contains(buttonName);
         public static float GetAxis(string axisName) => Axes.TryGetValue(axisName, out float v) ? v : 0;
+
+        internal static void Clear()
+        {
+            Keys.Clear();
+            Buttons.Clear();
+            Axes.Clear();
+        }
     }
 
     public enum CursorLockMode
