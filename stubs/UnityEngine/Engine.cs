@@ -38,7 +38,6 @@ namespace UnityEngine
             {
                 var blank = new GameObject(path);
                 Objects.Remove(blank);
-                blank._asset = true;
                 Assets[path] = assets = new Object[] { blank };
             }
             return assets;
@@ -171,7 +170,7 @@ namespace UnityEngine
             foreach (var pair in map.Where(p => p.Key is Component && !(p.Key is Transform)).ToList())
                 CopyFields(pair.Key, pair.Value, map);
             if (parent != null) copy.transform.SetParent(parent);
-            ActivateTree(copy);
+            UpdateActivation(copy);
             return (T)map[original];
         }
 
@@ -197,15 +196,6 @@ namespace UnityEngine
                 childCopy.transform.SetParentSilently(copy.transform);
             }
             return copy;
-        }
-
-        private static void ActivateTree(GameObject go)
-        {
-            Transform parent = go.transform.parent;
-            go._activeCached = go.activeSelf && (parent == null || parent.gameObject._activeCached);
-            if (go._activeCached)
-                foreach (Behaviour b in go.Components.OfType<Behaviour>().ToList()) b.Activate(true);
-            foreach (Transform child in go.transform.Children.ToList()) ActivateTree(child.gameObject);
         }
 
         private static readonly Assembly EngineAssembly = typeof(Engine).Assembly;
