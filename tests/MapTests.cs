@@ -111,5 +111,24 @@ namespace Tests
                 Assert.Equal(3, All<EnemyBehaviour>().Length);
             });
         }
+
+        [Theory]
+        [InlineData(CurveTrackGenerator.CurveType.SMOOTH)]
+        [InlineData(CurveTrackGenerator.CurveType.BEZIER_CONTINUOUS)]
+        public void ATrackOfThreePointsEndsAtItsLastPoint(CurveTrackGenerator.CurveType type)
+        {
+            Boot();
+            CurveTrackGenerator track = new GameObject("Track").AddComponent<CurveTrackGenerator>();
+            track.SetCurveType(type);
+            foreach (Vector3 point in new[] { Vector3.zero, new Vector3(6, 0, 0), new Vector3(6, 0, 6) })
+            {
+                Transform child = new GameObject("Point").transform;
+                child.parent = track.transform;
+                child.position = point;
+            }
+            Vector3[] path = track.GetPath(10);
+            Assert.Equal(Vector3.zero, path[0]);
+            Assert.Equal(new Vector3(6, 0, 6), path[path.Length - 1]);
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using TowerDefense;
@@ -59,7 +60,20 @@ namespace Tests
             screen = Do("press GameOverController.PlayAgain", "frames 2");
             Assert.Contains("MapText: MAP 42 : VERY HARD", screen);
             Assert.Contains("TimeText: TIME 00:00:00", screen);
-            Find<GameController>().GameOver();
+            // A decimal comma in the player's culture changes neither the saved times nor their reading.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Find<GameController>().GameOver();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            records = PlayerPrefs.GetString("Records").Split(';');
+            Assert.Equal("7,100.5,0", records[0]);
+            Assert.All(records, r => Assert.Equal(3, r.Split(',').Length));
             Assert.Contains("scene: Splash", Do("press GameOverController.BackToMenu", "frames 1"));
         }
 

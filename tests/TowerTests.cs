@@ -83,6 +83,25 @@ namespace Tests
         }
 
         [Fact]
+        public void AMortarBombLandingOnSeveralEnemiesExplodesOnce()
+        {
+            Match(42, 0);
+            foreach (EnemyEmitter emitter in All<EnemyEmitter>()) emitter.enabled = false;
+            foreach (EnemyBehaviour walker in All<EnemyBehaviour>()) Object.Destroy(walker.gameObject);
+            TowerBase tower = Build(5);
+            GameObject prefab = Get<GameObject[]>(Find<TowerDefense.Map.MapGenerator>(), "_enemies")[0];
+            for (int i = 0; i < 3; i++)
+            {
+                EnemyBehaviour enemy = Object.Instantiate(prefab, tower.transform.position + new Vector3(4, 0, 0), Quaternion.identity).GetComponent<EnemyBehaviour>();
+                enemy.enabled = false;
+                enemy.SetHeight(0);
+            }
+            int Explosions() => All<Transform>().Count(t => t.name.StartsWith("Prefabs/Explosion"));
+            for (int i = 0; i < 300 && Explosions() == 0; i++) Do("frames 1");
+            Assert.Equal(1, Explosions());
+        }
+
+        [Fact]
         public void EachTowerTakesItsRangeAndAttacksByItsAirGroundAndImmunityRule()
         {
             Match(42, 3);

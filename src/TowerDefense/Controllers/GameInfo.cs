@@ -18,8 +18,6 @@ namespace TowerDefense.Controllers
         {
             DontDestroyOnLoad(gameObject);
 
-            LoadMapNow();
-
             // Campaign goes to stage select unless a level was picked directly; otherwise the game
             // scene loads.
             if (_campaign && !_directlyToMap)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -59,7 +60,7 @@ namespace TowerDefense.Controllers
                 {
                     string[] parts = record.Split(',');
                     int recordSeed = int.Parse(parts[0]);
-                    float recordTime = float.Parse(parts[1]);
+                    float recordTime = float.Parse(parts[1], CultureInfo.InvariantCulture);
                     // Entries without a difficulty field are read as difficulty 0.
                     if (parts.Length > 2)
                     {
@@ -78,7 +79,7 @@ namespace TowerDefense.Controllers
             // Ordering by the negated time gives longest times first.
             foreach (Record record in records.OrderBy(record => -record.time))
             {
-                newRecords[j] = record.seed + "," + record.time + "," + record.difficulty;
+                newRecords[j] = record.seed + "," + record.time.ToString(CultureInfo.InvariantCulture) + "," + record.difficulty;
                 j++;
             }
 
@@ -103,7 +104,7 @@ namespace TowerDefense.Controllers
                 {
                     string[] parts = record.Split(',');
                     int recordSeed = int.Parse(parts[0]);
-                    float recordTime = float.Parse(parts[1]);
+                    float recordTime = float.Parse(parts[1], CultureInfo.InvariantCulture);
                     int recordDifficulty = int.Parse(parts[2]);
                     CreateItem(recordSeed, recordTime, recordDifficulty);
                 }
@@ -128,7 +129,7 @@ namespace TowerDefense.Controllers
 
                     if (_currentSeed == recordSeed)
                     {
-                        float recordTime = float.Parse(parts[1]);
+                        float recordTime = float.Parse(parts[1], CultureInfo.InvariantCulture);
                         int recordDifficulty = int.Parse(parts[2]);
                         CreateItem(recordSeed, recordTime, recordDifficulty);
                     }

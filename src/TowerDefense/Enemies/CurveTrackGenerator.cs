@@ -62,9 +62,16 @@ namespace TowerDefense.Enemies {
                         vectors[1] = t1.position;
                         // The first segment starts exactly at the first child; later segments run
                         // from midpoint to midpoint, so neighbouring curves meet smoothly.
-                        vectors[2] = (t2.position + t1.position) * 0.5f;
+                        if (index == transform.childCount - 2)
+                            vectors[2] = t2.position;
+                        else
+                            vectors[2] = (t2.position + t1.position) * 0.5f;
                         for (var i = 0; i < steps; i++) {
                             returnList.Add(GetInterpolatedPoint(vectors, i / (float) steps));
+                        }
+
+                        if (index == transform.childCount - 2) {
+                            returnList.Add(t2.position);
                         }
                     } else {
                         var vectors = new Vector3[3];
@@ -123,23 +130,23 @@ namespace TowerDefense.Enemies {
                         for (var i = 0; i < steps; i++) {
                             returnList.Add(GetInterpolatedPoint(vectors, i / (float) steps));
                         }
+                    }
 
 
-                        // The last pair of children gets one more quadratic segment, so the path
-                        // reaches the final child.
-                        if (index == transform.childCount - 2) {
-                            var c = t1.position + Vector3.Normalize(t2.position - t0.position) * d1 / ratio;
-                            vectors = new Vector3[3];
-                            vectors[0] = t1.position;
-                            vectors[1] = c;
-                            vectors[2] = t2.position;
+                    // The last pair of children gets one more quadratic segment, so the path
+                    // reaches the final child.
+                    if (index == transform.childCount - 2) {
+                        var c = t1.position + Vector3.Normalize(t2.position - t0.position) * d1 / ratio;
+                        var last = new Vector3[3];
+                        last[0] = t1.position;
+                        last[1] = c;
+                        last[2] = t2.position;
 
-                            for (var i = 0; i < steps; i++) {
-                                returnList.Add(GetInterpolatedPoint(vectors, i / (float) steps));
-                            }
-
-                            returnList.Add(t2.position);
+                        for (var i = 0; i < steps; i++) {
+                            returnList.Add(GetInterpolatedPoint(last, i / (float) steps));
                         }
+
+                        returnList.Add(t2.position);
                     }
                 }
             } else if (_curveType == CurveType.BEZIER) {

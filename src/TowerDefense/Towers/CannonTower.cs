@@ -19,8 +19,8 @@ namespace TowerDefense.Towers
         {
             if (target != null)
             {
-                // A displacement per frame, not divided by time. lastTargetPos changes only while
-                // the target is in range.
+                // A displacement per frame, not divided by time. lastTargetPos is set when the
+                // target is picked and then only while it is in range.
                 targetSpeed = target.transform.position - lastTargetPos;
                 var dist = Vector3.Distance(transform.position, target.transform.position);
                 if (dist < range)
@@ -39,6 +39,7 @@ namespace TowerDefense.Towers
                 target = FindEnemy();
                 if (target != null)
                 {
+                    lastTargetPos = target.transform.position;
                     FindTarget();
                 }
             }

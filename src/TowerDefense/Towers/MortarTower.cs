@@ -47,6 +47,10 @@ namespace TowerDefense.Towers
             else
             {
                 target = FindEnemy();
+                if (target != null)
+                {
+                    lastTargetPos = target.transform.position;
+                }
                 FindTarget();
             }
 
@@ -94,6 +98,7 @@ namespace TowerDefense.Towers
             private Vector3 _start;
             private float _height;
             private AudioClip _explosionSound;
+            private bool _exploded;
 
             private void Start()
             {
@@ -122,6 +127,13 @@ namespace TowerDefense.Towers
 
             private void Explode()
             {
+                // Several contacts in one step, or the flight's end, reach here before Destroy
+                // takes effect; the bomb explodes once.
+                if (_exploded)
+                {
+                    return;
+                }
+                _exploded = true;
                 // Splash considers every enemy in the scene, and the distance falloff limits who
                 // takes damage.
                 foreach(EnemyBehaviour enemyBehaviour in FindObjectsOfType<EnemyBehaviour>())
