@@ -111,7 +111,7 @@ namespace TowerDefense.Controllers
                 return;
 
             _slot = hit.collider.transform;
-            TowerBase tower = FindTower(_slot);
+            TowerBase tower = _slot.GetComponentInChildren<TowerBase>();
 
             if (tower != null)
             {
@@ -128,23 +128,6 @@ namespace TowerDefense.Controllers
                 PlaceMenu(_towerMenu.transform);
                 _towerMenu.gameObject.SetActive(true);
             }
-        }
-
-        private TowerBase FindTower(Transform slot)
-        {
-            foreach (Transform child in slot)
-            {
-                TowerBase tower = child.GetComponent<TowerBase>();
-                if (tower != null) return tower;
-
-                foreach (Transform grandChild in child)
-                {
-                    tower = grandChild.GetComponent<TowerBase>();
-                    if (tower != null) return tower;
-                }
-            }
-
-            return null;
         }
 
         /// <summary>
