@@ -322,10 +322,10 @@ namespace TowerDefense.Map {
             }
 
             for (var i = 0; i < list.Count; ++i) {
-                var stableSquaresV = list[i];
+                var point = list[i];
                 // Voronoi coordinates are 2D, so y becomes world z, and all positions are
                 // multiplied by _scale to match the paths and the base.
-                points[i] = new Vector3(stableSquaresV.x, 0, stableSquaresV.y) * _scale;
+                points[i] = new Vector3(point.x, 0, point.y) * _scale;
             }
 
             var groundShape = new GameObject();

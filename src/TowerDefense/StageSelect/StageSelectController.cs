@@ -56,8 +56,8 @@ namespace TowerDefense.StageSelect
 
             // The pointer bobs up and down by 0.1 around a height of 3. Its y input maps to world
             // z offset by -2.
-            Vector3 worlPos = new Vector3(_mousePosition.x, 3 + Mathf.Sin(_time * 5) * 0.1f, _mousePosition.y - 2);
-            _pointerHolder.transform.position = worlPos;
+            Vector3 worldPos = new Vector3(_mousePosition.x, 3 + Mathf.Sin(_time * 5) * 0.1f, _mousePosition.y - 2);
+            _pointerHolder.transform.position = worldPos;
             _pointerHolder.transform.LookAt(transform.position, transform.rotation * Vector3.up);
 
             _pointer.Rotate(0, Time.deltaTime * 200, 0);
@@ -66,7 +66,7 @@ namespace TowerDefense.StageSelect
             RaycastHit hit;
             // The ray is aimed slightly below the pointer, from the camera through it, so it hits
             // the level slot under the pointer.
-            if (Physics.Raycast(new Ray(origin, (worlPos - origin) + Vector3.down*0.5f), out hit, 1000, _slotLayerMask))
+            if (Physics.Raycast(new Ray(origin, (worldPos - origin) + Vector3.down*0.5f), out hit, 1000, _slotLayerMask))
             {
                 // This compares a LevelBase to a GameObject and is never equal, so the selection
                 // is re-applied on every hit frame.

@@ -82,23 +82,23 @@ namespace TowerDefense.Towers
             // enumerating it would throw.
             List<string> zapperKeysToRemove = new List<string>();
 
-            foreach (KeyValuePair<String,EnemyBehaviour> behaviourPari in _targets)
+            foreach (KeyValuePair<String,EnemyBehaviour> behaviourPair in _targets)
             {
-                EnemyBehaviour behaviour = _targets[behaviourPari.Key];
+                EnemyBehaviour behaviour = _targets[behaviourPair.Key];
                 try
                 {
                     if (Vector3.Distance(transform.position, behaviour.transform.position) < range)
                     {
-                        Zap(behaviourPari.Key);
+                        Zap(behaviourPair.Key);
                     }
                     else
                     {
-                        zapperKeysToRemove.Add(behaviourPari.Key);
+                        zapperKeysToRemove.Add(behaviourPair.Key);
                     }
                 }
                 catch (System.Exception)
                 {
-                    zapperKeysToRemove.Add(behaviourPari.Key);
+                    zapperKeysToRemove.Add(behaviourPair.Key);
                 }
             }
 
