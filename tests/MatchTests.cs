@@ -88,7 +88,7 @@ namespace Tests
             Assert.Contains("TimeText: TIME 00:00:30", screen);
             Assert.Contains("FPS: 30", screen);
             Assert.Contains("MapText: MAP 42 : HARD", screen);
-            Assert.Equal("01:02:05", GameController.ParseTime(3725.4f));
+            Assert.Equal("01:02:05", GameController.FormatTime(3725.4f));
         }
 
         [Fact]

@@ -105,7 +105,7 @@ namespace TowerDefense.Controllers
             if(_gameEnded) return;
             _time += deltaTime;
 
-            if (_timeText != null) _timeText.text = "TIME\n" + ParseTime(_time);
+            if (_timeText != null) _timeText.text = "TIME\n" + FormatTime(_time);
 
             if (_creditsText != null) _creditsText.text = "CREDITS\n" + _credits;
         }
@@ -164,7 +164,7 @@ namespace TowerDefense.Controllers
         /// <summary>
         /// Formats seconds as hh:mm:ss; for example 3725.4 gives 01:02:05.
         /// </summary>
-        public static string ParseTime(float time)
+        public static string FormatTime(float time)
         {
             float seconds = Mathf.Floor(time % 60);
             float minutes = Mathf.Floor((time / 60) % 60);
@@ -414,9 +414,9 @@ namespace TowerDefense.Controllers
         /// The flag decides whether the kill pays out; every death counts toward campaign progress
         /// either way.
         /// </summary>
-        public void EnemyDied(bool b)
+        public void EnemyDied(bool killed)
         {
-            if (b) Earn(5);
+            if (killed) Earn(5);
 
             _enemiesKilled++;
             // Refreshes the map label so the campaign kill percentage updates.

@@ -155,7 +155,7 @@ namespace TowerDefense.Controllers
             GameOverItem itemController = go.GetComponent<GameOverItem>();
             string[] difficultyNames = { "EASY", "MEDIUM", "HARD", "VERY HARD" };
             itemController.GetMap().text = seed.ToString("0") + " : " + difficultyNames[dif];
-            itemController.GetTime().text = GameController.ParseTime(time);
+            itemController.GetTime().text = GameController.FormatTime(time);
 
             go.SetActive(true);
         }

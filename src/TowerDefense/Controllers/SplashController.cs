@@ -59,19 +59,19 @@ namespace TowerDefense.Controllers
             info.SetDifficulty(difficulty);
             info.SetCampaign(_campaign);
 
-            int randomMap = 0;
+            int mapNum = 0;
 
             // Text that is not a number falls back to map 0.
             try
             {
-                randomMap = int.Parse(_mapNum.text);
+                mapNum = int.Parse(_mapNum.text);
             }
             catch (Exception)
             {
 
             }
 
-            info.SetSeed(randomMap);
+            info.SetSeed(mapNum);
         }
     }
 }

@@ -9,20 +9,20 @@ namespace TowerDefense.Controllers
     {
         private static int _difficulty = 0;
 
-        public static void SaveStars(int seed, int stars)
+        public static void SaveStars(int stage, int stars)
         {
-            PlayerPrefs.SetInt(GetMapKey(seed), stars);
+            PlayerPrefs.SetInt(GetMapKey(stage), stars);
         }
 
-        public static int GetStars(int seed)
+        public static int GetStars(int stage)
         {
             // Returns 0 for a level with no saved stars.
-            return PlayerPrefs.GetInt(GetMapKey(seed));
+            return PlayerPrefs.GetInt(GetMapKey(stage));
         }
 
-        private static string GetMapKey(int seed)
+        private static string GetMapKey(int stage)
         {
-            return string.Format("Level_{0}_{1}", seed, _difficulty);
+            return string.Format("Level_{0}_{1}", stage, _difficulty);
         }
 
         public static void SetDifficulty(int difficulty)

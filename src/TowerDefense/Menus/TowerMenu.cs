@@ -80,15 +80,15 @@ namespace TowerDefense.Menus
             _lastChange += Time.deltaTime;
             if (_towers != null && _towers.Length != 0)
             {
-                var tow = Math.PI * 2 / _towers.Length;
+                var towerAngle = Math.PI * 2 / _towers.Length;
                 for (var i = 0; i < _towers.Length; i++)
                 {
                     var obj = _towers[i];
 
                     // Tower i sits at angle 2*pi*i/count on a circle of _radius, shifted down by
                     // 1.
-                    var x = Mathf.Cos((float)tow * i) * _radius;
-                    var y = Mathf.Sin((float)tow * i) * _radius - 1f;
+                    var x = Mathf.Cos((float)towerAngle * i) * _radius;
+                    var y = Mathf.Sin((float)towerAngle * i) * _radius - 1f;
                     obj.transform.localPosition = new Vector3(x, y, 0);
 
                     // Every tower faces a point _pointDist toward the camera from the menu center,
@@ -203,14 +203,14 @@ namespace TowerDefense.Menus
         }
 
         /// <summary>
-        /// Shows the first range children of the bar and hides the rest, so 3 lights three
+        /// Shows the first intensity children of the bar and hides the rest, so 3 lights three
         /// segments.
         /// </summary>
-        private void SetIntensity(Transform dmg, int range)
+        private void SetIntensity(Transform bar, int intensity)
         {
-            for (var i = 0; i < dmg.childCount; i++)
+            for (var i = 0; i < bar.childCount; i++)
             {
-                dmg.GetChild(i).gameObject.SetActive(range > i);
+                bar.GetChild(i).gameObject.SetActive(intensity > i);
             }
         }
 
@@ -228,15 +228,15 @@ namespace TowerDefense.Menus
             for (var i = 0; i < _towers.Length; i++)
             {
                 var price = _prices[order[i]];
-                var position = _gameControl.CanBuy(price);
+                var canBuy = _gameControl.CanBuy(price);
                 // Materials are swapped only when affordability changes, to avoid reassigning them
                 // every call.
-                if (position && !_available[i])
+                if (canBuy && !_available[i])
                 {
                     _available[i] = true;
                     SetTowerMaterial(_towers[i].transform, _buyMaterial);
                 }
-                else if (!position && _available[i])
+                else if (!canBuy && _available[i])
                 {
                     _available[i] = false;
                     SetTowerMaterial(_towers[i].transform, _cantBuyMaterial);

@@ -128,19 +128,19 @@ namespace TowerDefense.StageSelect
             _selected = null;
         }
 
-        private void Select(LevelBase colliderGameObject)
+        private void Select(LevelBase level)
         {
-            _selected = colliderGameObject;
+            _selected = level;
             _selected.GetComponent<Renderer>().material.SetColor("_EmissionColor", new Color(190/255f, 1, 173/255f, 114/255f));
 
         }
 
-        private Vector2 ClampVector2(Vector2 mousePosition, Vector2 maxValues, Vector2 minValues)
+        private Vector2 ClampVector2(Vector2 vector, Vector2 maxValues, Vector2 minValues)
         {
-            mousePosition.x = Mathf.Min(maxValues.x, Mathf.Max(minValues.x, mousePosition.x));
-            mousePosition.y = Mathf.Min(maxValues.y, Mathf.Max(minValues.y, mousePosition.y));
+            vector.x = Mathf.Min(maxValues.x, Mathf.Max(minValues.x, vector.x));
+            vector.y = Mathf.Min(maxValues.y, Mathf.Max(minValues.y, vector.y));
 
-            return mousePosition;
+            return vector;
         }
     }
 }

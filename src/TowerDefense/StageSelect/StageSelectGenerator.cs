@@ -226,25 +226,25 @@ namespace TowerDefense.StageSelect
             var vertices = shape.GetLine();
             var center = shape.GetCenter();
 
-            var verticesAux = new Vector3[vertices.Count];
+            var points = new Vector3[vertices.Count];
             for (var i = 0; i < vertices.Count; i++)
             {
                 var vector = vertices[i];
-                verticesAux[i] = new Vector3(vector.x, 0, vector.y) * _scale;
+                points[i] = new Vector3(vector.x, 0, vector.y) * _scale;
             }
 
             var obj = new GameObject();
             obj.name = "GroundShape";
             obj.transform.parent = groundHolder.transform;
 
-            var mesh2 = obj.AddComponent<ProBuilderMesh>();
+            var mesh = obj.AddComponent<ProBuilderMesh>();
 
             // Heights are tiered: plots 0.65-1, neighbour ring 0.4-0.65, the ring beyond 0-0.3,
             // all times _scale. Cells outside these get an empty object with no mesh.
             if (_selectedShapes.Contains(shape))
             {
                 var gameHeight = Random.Range(0.65f, 1f) * _scale;
-                mesh2.CreateShapeFromPolygon(verticesAux, gameHeight, false);
+                mesh.CreateShapeFromPolygon(points, gameHeight, false);
                 obj.GetComponent<Renderer>().material = _ground2Material;
                 var collider = obj.AddComponent<MeshCollider>();
                 // Convex trigger colliders on the Slot layer let the plot be picked without
@@ -274,7 +274,7 @@ namespace TowerDefense.StageSelect
             else if (_neighbours.Contains(shape))
             {
                 var gameHeight = Random.Range(0.4f, 0.65f) * _scale;
-                mesh2.CreateShapeFromPolygon(verticesAux, gameHeight, false);
+                mesh.CreateShapeFromPolygon(points, gameHeight, false);
 
                 obj.GetComponent<Renderer>().material = _ground1Material;
                 CreateProp(shape, gameHeight, obj.transform);
@@ -282,7 +282,7 @@ namespace TowerDefense.StageSelect
             else if (shape.GetNeighbours().Any(x => _neighbours.Contains(x)))
             {
                 var gameHeight = Random.Range(0f, 0.3f) * _scale;
-                mesh2.CreateShapeFromPolygon(verticesAux, gameHeight, false);
+                mesh.CreateShapeFromPolygon(points, gameHeight, false);
                 obj.GetComponent<Renderer>().material = _ground3Material;
             }
         }

@@ -52,17 +52,17 @@ namespace TowerDefense.Towers
             // itself unchanged.
             var current = bullets[bulletIndex];
 
-            var bu = Instantiate(current, current.transform.position, Quaternion.Euler(current.transform.forward));
+            var bullet = Instantiate(current, current.transform.position, Quaternion.Euler(current.transform.forward));
             // Overrides the rotation given to Instantiate, so the clone always faces along the
             // tower's forward.
-            bu.transform.forward = transform.forward;
-            var bh = bu.AddComponent<BulletBehaviour>();
-            bh.SetTarget(target.transform);
-            bh.SetOwner(this);
-            bh.SetDamage(_damage * GetDamageMultiplier());
+            bullet.transform.forward = transform.forward;
+            var bulletBehaviour = bullet.AddComponent<BulletBehaviour>();
+            bulletBehaviour.SetTarget(target.transform);
+            bulletBehaviour.SetOwner(this);
+            bulletBehaviour.SetDamage(_damage * GetDamageMultiplier());
             // Activated last so the target, owner and damage are set before the bullet's Start and
             // Update run.
-            bu.SetActive(true);
+            bullet.SetActive(true);
             bulletIndex = (bulletIndex + 1) % bullets.Length;
         }
         //-----------------------

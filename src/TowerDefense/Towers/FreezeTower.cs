@@ -51,7 +51,7 @@ namespace TowerDefense.Towers
             }
             if (!_particles.isPlaying)
                 _particles.Play();
-            var time = GameController.deltaTime * Constants.Damages.Freeze * GetDamageMultiplier();
+            var strength = GameController.deltaTime * Constants.Damages.Freeze * GetDamageMultiplier();
             // Scans every enemy in the scene, not only those in range, on each call.
             var enemies = FindObjectsOfType<EnemyBehaviour>();
             foreach(var e in enemies)
@@ -60,7 +60,7 @@ namespace TowerDefense.Towers
                 // Falloff 1 / max(1, d)^1.5: full strength within 1 unit, 0.125 at d = 4. At dt =
                 // 0.02 and multiplier 1, a nearby enemy gets SlowDown(0.99).
                 var f = Mathf.Pow((1f / Mathf.Max(1, d)), 1.5f);
-                var t = time * f;
+                var t = strength * f;
                 e.SlowDown(1f - t);
             }
         }

@@ -39,15 +39,15 @@ namespace TowerDefense.Towers
             _laser.transform.localScale = scale;
         }
         //------------------------
-        protected override void Shoot(EnemyBehaviour last)
+        protected override void Shoot(EnemyBehaviour enemy)
         {
-            base.Shoot(last);
+            base.Shoot(enemy);
             var scale = _laser.localScale;
             scale.x = scale.y = 1f;
             // Stretches the beam along z by the distance from its origin to the enemy.
-            scale.z = Vector3.Distance(_laser.transform.position, last.transform.position);
+            scale.z = Vector3.Distance(_laser.transform.position, enemy.transform.position);
             _laser.localScale = scale;
-            Damage(last, _damage * GetDamageMultiplier());
+            Damage(enemy, _damage * GetDamageMultiplier());
         }
         //-----------------
     }

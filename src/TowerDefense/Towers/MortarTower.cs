@@ -83,16 +83,13 @@ namespace TowerDefense.Towers
         }
 
         /// <summary>
-        /// This is a bomb on a parabolic arc. It flies for _speed seconds, then explodes with
+        /// This is a bomb on a parabolic arc. It flies for _flightTime seconds, then explodes with
         /// splash damage that falls off with distance.
         /// </summary>
         internal class BombBehaviour : Projectile
         {
             private float _age;
-            /// <summary>
-            /// This is the flight time in seconds, not a velocity.
-            /// </summary>
-            private const float _speed = 1.0f;
+            private const float _flightTime = 1.0f;
             private GameObject _explosion;
             private Vector3 _target;
             private Vector3 _start;
@@ -115,11 +112,11 @@ namespace TowerDefense.Towers
             {
                 _age += GameController.deltaTime;
                 // This is a straight lerp from start to target plus a bump of
-                // _height*(1-(2|t-0.5|)^2). With _speed 1 the bump is 0 at t=0 and t=1 and equals
+                // _height*(1-(2|t-0.5|)^2). With _flightTime 1 the bump is 0 at t=0 and t=1 and equals
                 // _height at t=0.5.
-                transform.position = Vector3.Lerp(_start, _target, _age / _speed) + Vector3.up * _height * (1 - Mathf.Pow(Mathf.Abs(_age - 0.5f) * 2.0f / _speed, 2));
+                transform.position = Vector3.Lerp(_start, _target, _age / _flightTime) + Vector3.up * _height * (1 - Mathf.Pow(Mathf.Abs(_age - 0.5f) * 2.0f / _flightTime, 2));
                 
-                if(_age > _speed)
+                if(_age > _flightTime)
                 {
                     Explode();
                 }

@@ -186,12 +186,12 @@ namespace TowerDefense.Towers
                 // z=10 it is 0 (the ends stay pinned), and at z=5 it peaks at 1.
                 var scaleMod = 1 - Mathf.Pow((5f - vertex.z) / 5f, 2);
 
-                float time = Mathf.Sin(vertex.z * 0.15f + speedMod * 19);
-				time = time + Mathf.Sin(vertex.z * 0.35f + speedMod * 31);
-				time = time + Mathf.Sin(vertex.z * 1.25f + speedMod * 261);
-				time = time + Mathf.Sin(vertex.z * 0.45f + speedMod * 161);
+                float wobble = Mathf.Sin(vertex.z * 0.15f + speedMod * 19);
+				wobble = wobble + Mathf.Sin(vertex.z * 0.35f + speedMod * 31);
+				wobble = wobble + Mathf.Sin(vertex.z * 1.25f + speedMod * 261);
+				wobble = wobble + Mathf.Sin(vertex.z * 0.45f + speedMod * 161);
 
-				newVertexes[i] = new Vector3(vertex.x + time * 0.25f * scaleMod, vertex.y + scaleMod * 0.5f, vertex.z);
+				newVertexes[i] = new Vector3(vertex.x + wobble * 0.25f * scaleMod, vertex.y + scaleMod * 0.5f, vertex.z);
             
             }
             targetZapper.GetComponent<MeshFilter>().mesh.vertices = newVertexes;
