@@ -41,7 +41,7 @@ namespace HullDelaunayVoronoi.Delaunay
                 // Array.Resize creates a new array, so it must be assigned back; the caller's
                 // vertices are modified in place.
                 input[i].Position = pos;
-                input[i].Position[Dimension] = (float)length;
+                input[i].Position[Dimension] = length;
             }
             //Generate a convex hull of the lifted points
             hullGenerator = new ConvexHull<VERTEX>(Dimension + 1);

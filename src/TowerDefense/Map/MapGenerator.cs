@@ -113,7 +113,6 @@ namespace TowerDefense.Map {
             }
 
             _selectedShapes = new List<Voronoi.VoronoiShape>();
-            var allShapes = _shapes.GetShapes();
             _paths = new List<List<Voronoi.VoronoiShape>>();
 
             // Only paths that reach a border cell are kept, so there can be fewer than five.
@@ -297,7 +296,6 @@ namespace TowerDefense.Map {
 
         private GroundData DrawPolygonOutline(GameObject groundHolder, Voronoi.VoronoiShape shape) {
             var list = shape.GetLine();
-            var pos = shape.GetCenter();
             Vector3[] points = new Vector3[list.Count];
 
 

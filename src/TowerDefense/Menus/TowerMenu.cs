@@ -123,11 +123,11 @@ namespace TowerDefense.Menus
                     // round instead of spinning.
                     if (_lerpAngle - _angle > Mathf.PI)
                     {
-                        _lerpAngle -= (float) (Mathf.PI * 2);
+                        _lerpAngle -= Mathf.PI * 2;
                     }
                     if (_lerpAngle - _angle < -Mathf.PI)
                     {
-                        _lerpAngle += (float) (Mathf.PI * 2);
+                        _lerpAngle += Mathf.PI * 2;
                     }
                 }
 

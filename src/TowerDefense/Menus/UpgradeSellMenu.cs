@@ -240,8 +240,7 @@ namespace TowerDefense.Menus
 
         public void SellOrUpgrade()
         {
-            var index = _index;
-            if (index == 0)
+            if (_index == 0)
             {
                 Sell();
             }

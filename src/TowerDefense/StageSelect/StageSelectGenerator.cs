@@ -126,7 +126,6 @@ namespace TowerDefense.StageSelect
             }
 
             _selectedShapes = new List<Voronoi.VoronoiShape>();
-            var allShapes = _shapes.GetShapes();
 
             _paths = new List<List<Voronoi.VoronoiShape>>();
             var shapesCopy = _shapes.GetShapes();
@@ -224,7 +223,6 @@ namespace TowerDefense.StageSelect
         private void DrawPolygonOutline(GameObject groundHolder, Voronoi.VoronoiShape shape)
         {
             var vertices = shape.GetLine();
-            var center = shape.GetCenter();
 
             var points = new Vector3[vertices.Count];
             for (var i = 0; i < vertices.Count; i++)

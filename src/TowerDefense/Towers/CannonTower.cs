@@ -105,7 +105,7 @@ namespace TowerDefense.Towers
                 var enemy = other.GetComponent<EnemyBehaviour>();
                 if(enemy!=null)
                 {
-                    Damage(enemy, (float)_damage);
+                    Damage(enemy, _damage);
                     Instantiate(_sparks, transform.position, Quaternion.identity).transform.forward = transform.position - other.transform.position;
                 }
                 Destroy(gameObject);
