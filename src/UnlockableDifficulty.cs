@@ -16,7 +16,7 @@ public class UnlockableDifficulty : MonoBehaviour {
 
 	void OnEnable () {
 		// The current difficulty is saved so it can be put back on both exits.
-		int d = StarsController.GetDifficulty();
+		int difficulty = StarsController.GetDifficulty();
 		
 		// Star counts are read at difficulty 2, the level below the hardest.
 		StarsController.SetDifficulty(2);
@@ -24,11 +24,11 @@ public class UnlockableDifficulty : MonoBehaviour {
 		// was.
 		for (int i = 0; i < 20; i ++) {
 			if (StarsController.GetStars(i) < 3) {
-				StarsController.SetDifficulty(d);
+				StarsController.SetDifficulty(difficulty);
 				return;
 			}
 		}
 		gameObject.GetComponent<Button>().interactable = true;
-		StarsController.SetDifficulty(d);
+		StarsController.SetDifficulty(difficulty);
 	}
 }

@@ -144,7 +144,7 @@ namespace TowerDefense.Controllers
         /// Parents each copy under the list content and resets its local transform so the layout
         /// places it.
         /// </summary>
-        private void CreateItem(int seed, float time, int dif = 0)
+        private void CreateItem(int seed, float time, int difficulty = 0)
         {
             GameObject go = Instantiate(_item);
             go.transform.parent = _content.transform;
@@ -154,7 +154,7 @@ namespace TowerDefense.Controllers
 
             GameOverItem itemController = go.GetComponent<GameOverItem>();
             string[] difficultyNames = { "EASY", "MEDIUM", "HARD", "VERY HARD" };
-            itemController.GetMap().text = seed.ToString("0") + " : " + difficultyNames[dif];
+            itemController.GetMap().text = seed.ToString("0") + " : " + difficultyNames[difficulty];
             itemController.GetTime().text = GameController.FormatTime(time);
 
             go.SetActive(true);
