@@ -33,8 +33,9 @@ namespace Voronoi {
             float nearest = float.MaxValue;
             foreach (Vertex2 seed in seeds) {
                 Vector2 v = new Vector2(seed.X, seed.Y);
-                if (Vector2.Distance(v, middle) < nearest) {
-                    nearest = Vector2.Distance(v, middle);
+                float distance = Vector2.Distance(v, middle);
+                if (distance < nearest) {
+                    nearest = distance;
                     _center = v;
                 }
             }

@@ -56,40 +56,27 @@ namespace TowerDefense.Enemies {
                     var t0 = transform.GetChild(index - 1);
                     var t1 = transform.GetChild(index);
                     var t2 = transform.GetChild(index + 1);
-                    if (index == 1) {
-                        var vectors = new Vector3[3];
+                    var vectors = new Vector3[3];
+                    // The first segment starts exactly at the first child and the last ends on the
+                    // last child; the others run from midpoint to midpoint, so neighbouring curves
+                    // meet smoothly.
+                    if (index == 1)
                         vectors[0] = t0.position;
-                        vectors[1] = t1.position;
-                        // The first segment starts exactly at the first child; later segments run
-                        // from midpoint to midpoint, so neighbouring curves meet smoothly.
-                        if (index == transform.childCount - 2)
-                            vectors[2] = t2.position;
-                        else
-                            vectors[2] = (t2.position + t1.position) * 0.5f;
-                        for (var i = 0; i < steps; i++) {
-                            returnList.Add(GetInterpolatedPoint(vectors, i / (float) steps));
-                        }
-
-                        if (index == transform.childCount - 2) {
-                            returnList.Add(t2.position);
-                        }
-                    } else {
-                        var vectors = new Vector3[3];
+                    else
                         vectors[0] = (t1.position + t0.position) * 0.5f;
-                        vectors[1] = t1.position;
-                        if (index == transform.childCount - 2)
-                            vectors[2] = t2.position;
-                        else
-                            vectors[2] = (t2.position + t1.position) * 0.5f;
+                    vectors[1] = t1.position;
+                    if (index == transform.childCount - 2)
+                        vectors[2] = t2.position;
+                    else
+                        vectors[2] = (t2.position + t1.position) * 0.5f;
 
 
-                        for (var i = 0; i < steps; i++) {
-                            returnList.Add(GetInterpolatedPoint(vectors, i / (float) steps));
-                        }
+                    for (var i = 0; i < steps; i++) {
+                        returnList.Add(GetInterpolatedPoint(vectors, i / (float) steps));
+                    }
 
-                        if (index == transform.childCount - 2) {
-                            returnList.Add(t2.position);
-                        }
+                    if (index == transform.childCount - 2) {
+                        returnList.Add(t2.position);
                     }
                 }
             } else if (_curveType == CurveType.BEZIER_CONTINUOUS) {
